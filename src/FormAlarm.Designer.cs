@@ -163,7 +163,7 @@ namespace CyvaNo
 			this.buttonDismiss.BackColor = System.Drawing.Color.LightSteelBlue;
 			this.buttonDismiss.Location = new System.Drawing.Point(156, 15);
 			this.buttonDismiss.Name = "buttonDismiss";
-			this.buttonDismiss.Size = new System.Drawing.Size(72, 20);
+			this.buttonDismiss.Size = new System.Drawing.Size(72, 24);
 			this.buttonDismiss.TabIndex = 1;
 			this.buttonDismiss.Text = "Dismiss";
 			this.buttonDismiss.Click += new System.EventHandler(this.buttonDismiss_Click);
@@ -173,7 +173,7 @@ namespace CyvaNo
 			this.buttonSnooze.BackColor = System.Drawing.Color.LightSteelBlue;
 			this.buttonSnooze.Location = new System.Drawing.Point(12, 15);
 			this.buttonSnooze.Name = "buttonSnooze";
-			this.buttonSnooze.Size = new System.Drawing.Size(72, 20);
+			this.buttonSnooze.Size = new System.Drawing.Size(72, 24);
 			this.buttonSnooze.TabIndex = 0;
 			this.buttonSnooze.Text = "Snooze";
 			this.buttonSnooze.Click += new System.EventHandler(this.buttonSnooze_Click);

@@ -307,9 +307,10 @@ namespace CyvaNo
 				// Snooze repeats use the Minutes part (0–59) of the time since datetime. An alarm
 				// at 07:00 with replay 10 fires again at 07:10, 07:20 and so on while snoozed.
 				Alarm currentloop = loop as Alarm;
-				// An alarm fires only when it has something to play, its time or snooze step
-				// matches, and today's week flag is '1' (index 0 is Sunday, 6 Saturday).
-				if ((File.Exists(currentloop.playfile) || File.Exists(defaultmp3)
+				// An alarm fires only when it is enabled, has something to play, its time or snooze
+				// step matches, and today's week flag is '1' (index 0 is Sunday, 6 Saturday).
+				if (currentloop.enabled
+					&& (File.Exists(currentloop.playfile) || File.Exists(defaultmp3)
 					|| currentloop.playdata != IntPtr.Zero && currentloop.playdata != new IntPtr(Int32.MaxValue))
 					&& ((currentloop.datetime.Hour == DateTime.Now.Hour && currentloop.datetime.Minute == DateTime.Now.Minute)
 					||(currentloop.replaymins!=0
