@@ -227,9 +227,9 @@ namespace CyvaNo
 					fmod_Stop(currentalarm.playdata);
 				// uncheck snoozed		
 				currentalarm.snoozed = false;
-				// The list entry is found by stream handle, and only the first match is changed.
+				// The list entry is the alarm itself, as failed opens share one stream handle.
 				foreach (Alarm loopa in alarms)
-					if (loopa.playdata == currentalarm.playdata)
+					if (loopa == currentalarm)
 					{
 						loopa.snoozed = false;
 						break;
@@ -250,7 +250,7 @@ namespace CyvaNo
 				// mark as snoozed
 				currentalarm.snoozed = true;
 				foreach (Alarm loopa in alarms)
-					if (loopa.playdata == currentalarm.playdata)
+					if (loopa == currentalarm)
 					{
 						loopa.snoozed = true;
 						break;
@@ -441,7 +441,7 @@ namespace CyvaNo
 						Alarm loadedalarm = null;
 						// Only elements with an enabled attribute become alarms, and enabled is
 						// true only for the exact text "True".
-						if (alarmnode.Attributes.Count!=0)
+						if (alarmnode.Attributes != null && alarmnode.Attributes.Count!=0)
 						{
 							XmlAttribute xmlattr = alarmnode.Attributes["enabled"];
 							if (xmlattr!=null)
@@ -460,16 +460,17 @@ namespace CyvaNo
 									loadedalarm.text = xmlattr.Value;
 								xmlattr = alarmnode.Attributes["datetime"];
 								// datetime is a 24-hour "HH:mm" time such as "07:30", and
-								// ParseExact throws on any other form.
+								// any other form leaves the alarm without a time.
 								if (xmlattr!=null && xmlattr.Value!="")
-									loadedalarm.datetime = DateTime.ParseExact(xmlattr.Value, "HH:mm", CultureInfo.CurrentCulture.DateTimeFormat);
+									DateTime.TryParseExact(xmlattr.Value, "HH:mm", CultureInfo.CurrentCulture.DateTimeFormat, DateTimeStyles.None, out loadedalarm.datetime);
 								xmlattr = alarmnode.Attributes["playfile"];
 								if (xmlattr!=null && xmlattr.Value != "")
 									loadedalarm.playfile = xmlattr.Value;
 								xmlattr = alarmnode.Attributes["replay"];
-								// A missing or empty replay keeps the default of 10 minutes.
-								if (xmlattr!=null && xmlattr.Value != "")
-									loadedalarm.replaymins = Int32.Parse(xmlattr.Value);
+								// A missing or empty replay keeps the default of 10 minutes, and one
+								// that is not a number leaves the alarm without a time.
+								if (xmlattr!=null && xmlattr.Value != "" && !Int32.TryParse(xmlattr.Value, out loadedalarm.replaymins))
+									loadedalarm.datetime = DateTime.MinValue;
 								xmlattr = alarmnode.Attributes["week"];
 								if (xmlattr!=null && xmlattr.Value != "")
 								{

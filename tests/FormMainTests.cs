@@ -126,7 +126,9 @@ namespace CyvaNo.Tests
 				FormMain main = Start();
 				Config("<alarm enabled=\"True\" title=\"Work\" datetime=\"07:30\" week=\"0111110\"/>",
 					"<alarm enabled=\"no\" datetime=\"18:05\" replay=\"0\" week=\"1000001\"/>",
-					"<alarm enabled=\"True\" title=\"No time\" week=\"1111111\"/>");
+					"<alarm enabled=\"True\" title=\"No time\" week=\"1111111\"/>",
+					"<!-- malformed -->", "<alarm enabled=\"True\" datetime=\"7.30 am\"/>",
+					"<alarm enabled=\"True\" datetime=\"08:00\" replay=\"ten\"/>");
 				Call(main, "menuItem4_Click");
 				Assert.Equal(2, main.alarms.Count);
 				Assert.Equal(new object[] { "True 07:30 0111110", "False 18:05 1000001" }, ((ListBox)main.Controls["listBoxAlarms"]).Items.Cast<object>());
