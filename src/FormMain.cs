@@ -264,9 +264,9 @@ namespace CyvaNo
 		{
 			if (MessageBox.Show("Shutdown " + Text + "?", Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
 			{
-				foreach (Object loop in alarms)
-					if ((loop as Alarm).playdata != new IntPtr(Int32.MaxValue))
-						fmod_Stop((loop as Alarm).playdata);
+				foreach (Alarm loop in alarms)
+					if (loop.playdata != new IntPtr(Int32.MaxValue))
+						fmod_Stop(loop.playdata);
 				fmod_Close();
 				Application.Exit();
 			}
@@ -299,14 +299,12 @@ namespace CyvaNo
 		/// </summary>
 		private void timer_Tick(object sender, System.EventArgs e)
 		{
-			int err = 0;
 			if (!checkBoxEnabled.Checked)
 				return;
-			foreach (Object loop in alarms)
+			foreach (Alarm currentloop in alarms)
 			{
 				// Snooze repeats use the Minutes part (0–59) of the time since datetime. An alarm
 				// at 07:00 with replay 10 fires again at 07:10, 07:20 and so on while snoozed.
-				Alarm currentloop = loop as Alarm;
 				// An alarm fires only when it is enabled, has something to play, its time or snooze
 				// step matches, and today's week flag is '1' (index 0 is Sunday, 6 Saturday).
 				if (currentloop.enabled
@@ -374,7 +372,7 @@ namespace CyvaNo
 						wndalarm.timerr.Interval = wndalarm.length + 200;
 						wndalarm.timerr.Enabled = (wndalarm.timerr.Interval > 200);
 						// play sound
-						err = fmod_Play(0, currentloop.playdata); // use channel 0
+						fmod_Play(0, currentloop.playdata); // use channel 0
 					}
 				}
 			}
@@ -387,8 +385,7 @@ namespace CyvaNo
 				byte[] filebytes = Encoding.Default.GetBytes(defaultmp3 + '\0');
 				GCHandle fileptr = GCHandle.Alloc(filebytes, GCHandleType.Pinned);
 				IntPtr fileref = fileptr.AddrOfPinnedObject();
-				IntPtr playdata = IntPtr.Zero;
-				playdata = fmod_Open(fileref, FMODSTREAMMODE, 0, 0);
+				IntPtr playdata = fmod_Open(fileref, FMODSTREAMMODE, 0, 0);
 				if (fileptr.IsAllocated)
 					fileptr.Free();
 				if (playdata!=IntPtr.Zero)
@@ -492,11 +489,11 @@ namespace CyvaNo
 				}
 			}
 			string alarmstring = "";
-			foreach (Object loop in alarms)
+			foreach (Alarm loop in alarms)
 			{
 				// Each list line reads like "True 07:30 0111110".
-				alarmstring = (loop as Alarm).enabled.ToString() + " " + (loop as Alarm).datetime.ToString("HH:mm") + " ";
-				foreach (char loopchar in (loop as Alarm).week)
+				alarmstring = loop.enabled.ToString() + " " + loop.datetime.ToString("HH:mm") + " ";
+				foreach (char loopchar in loop.week)
 					alarmstring += loopchar;
 				listBoxAlarms.Items.Add(alarmstring);
 			}
