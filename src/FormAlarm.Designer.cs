@@ -25,7 +25,7 @@ namespace CyvaNo
 			get {return labelText.Text;}
 			set {labelText.Text = value;}
 		}
-		public System.Windows.Forms.Timer timerr
+		public System.Windows.Forms.Timer Timer
 		{
 			get {return timer;}
 		}
@@ -53,16 +53,16 @@ namespace CyvaNo
 				dismissHandler -= value;
 			}
 		}
-		private EventHandler muteHandler;
-		public event EventHandler OnMute
+		private EventHandler replayHandler;
+		public event EventHandler OnReplay
 		{
 			add
 			{
-				muteHandler += value;
+				replayHandler += value;
 			}
 			remove
 			{
-				muteHandler -= value;
+				replayHandler -= value;
 			}
 		}
 		public int length;
@@ -102,7 +102,7 @@ namespace CyvaNo
 
 		private void timer_Tick(object sender, System.EventArgs e)
 		{
-			if (muteHandler!=null ) muteHandler(this, new EventArgs());
+			if (replayHandler!=null ) replayHandler(this, new EventArgs());
 		}
 
 		protected override void Dispose( bool disposing )

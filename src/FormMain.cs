@@ -201,21 +201,21 @@ namespace CyvaNo
 			defaultmp3 = workingPath + "default.mp3";
 			wndalarm.OnSnooze += new EventHandler(wndalarm_OnSnooze);
 			wndalarm.OnDismiss += new EventHandler(wndalarm_OnDismiss);
-			wndalarm.OnMute += new EventHandler(wndalarm_OnMute);
+			wndalarm.OnReplay += new EventHandler(wndalarm_OnReplay);
 		}
 
 		/// <summary>
 		/// Raised by the alarm window's timer after each playthrough. It restarts the stream so the
 		/// sound repeats until snooze or dismiss, or stops the timer when there is no stream.
 		/// </summary>
-		private void wndalarm_OnMute(object sender, EventArgs e)
+		private void wndalarm_OnReplay(object sender, EventArgs e)
 		{
 			if (currentalarm != null
 				&& currentalarm.playdata != IntPtr.Zero
 				&& currentalarm.playdata != new IntPtr(Int32.MaxValue))
 				fmod_Play(0, currentalarm.playdata);
 			else
-				wndalarm.timerr.Enabled = false;
+				wndalarm.Timer.Enabled = false;
 		}
 		private void wndalarm_OnDismiss(object sender, EventArgs e)
 		{
@@ -237,7 +237,7 @@ namespace CyvaNo
 				currentalarm = null;
 			}
 			// turn off timer
-			wndalarm.timerr.Enabled = false;
+			wndalarm.Timer.Enabled = false;
 		}
 		private void wndalarm_OnSnooze(object sender, EventArgs e)
 		{
@@ -257,7 +257,7 @@ namespace CyvaNo
 					}
 			}
 			// turn off timer
-			wndalarm.timerr.Enabled = false;
+			wndalarm.Timer.Enabled = false;
 		}
 
 		private void menuItem1_Click(object sender, System.EventArgs e)
@@ -369,8 +369,8 @@ namespace CyvaNo
 						// The window's timer fires 200 ms after the sound ends to replay it, so a
 						// 3000 ms file gives 3200. A length of 0 leaves the timer off, so the
 						// sound plays once.
-						wndalarm.timerr.Interval = wndalarm.length + 200;
-						wndalarm.timerr.Enabled = (wndalarm.timerr.Interval > 200);
+						wndalarm.Timer.Interval = wndalarm.length + 200;
+						wndalarm.Timer.Enabled = (wndalarm.Timer.Interval > 200);
 						// play sound
 						fmod_Play(0, currentloop.playdata); // use channel 0
 					}

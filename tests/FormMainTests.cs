@@ -165,8 +165,8 @@ namespace CyvaNo.Tests
 				Assert.Equal("Get up!\nNow.", main.wndalarm.Body);
 				Assert.True(main.wndalarm.canSnooze);
 				Assert.True(Position(alarm) > 0);
-				Assert.Equal(FormMain.fmod_GetLengthMs(alarm.playdata) + 200, main.wndalarm.timerr.Interval);
-				Assert.True(main.wndalarm.timerr.Enabled);
+				Assert.Equal(FormMain.fmod_GetLengthMs(alarm.playdata) + 200, main.wndalarm.Timer.Interval);
+				Assert.True(main.wndalarm.Timer.Enabled);
 				// without text and with no replay
 				alarm.text = "";
 				alarm.replaymins = 0;
@@ -217,7 +217,7 @@ namespace CyvaNo.Tests
 				Alarm alarm = Fire(main);
 				Call(main.wndalarm, "buttonSnooze_Click");
 				Assert.False(main.wndalarm.Visible);
-				Assert.False(main.wndalarm.timerr.Enabled);
+				Assert.False(main.wndalarm.Timer.Enabled);
 				Assert.Equal(0u, Position(alarm));
 				Assert.True(alarm.snoozed);
 				alarm.datetime = DateTime.Now.AddMinutes(-5);
@@ -237,7 +237,7 @@ namespace CyvaNo.Tests
 				alarm.snoozed = true;
 				Call(main.wndalarm, "buttonDismiss_Click");
 				Assert.False(main.wndalarm.Visible);
-				Assert.False(main.wndalarm.timerr.Enabled);
+				Assert.False(main.wndalarm.Timer.Enabled);
 				Assert.Equal(0u, Position(alarm));
 				Assert.False(alarm.snoozed);
 				Assert.Null(main.currentalarm);
