@@ -75,7 +75,7 @@ namespace CyvaNo
 		private System.Windows.Forms.Timer timer;
 		// required design variable
 		private System.ComponentModel.IContainer components = null;
-		private System.Windows.Forms.MainMenu mainMenu1;
+		private System.Windows.Forms.MainMenu mainMenu;
 
 		public FormAlarm()
 		{
@@ -125,7 +125,7 @@ namespace CyvaNo
 			this.buttonDismiss = new System.Windows.Forms.Button();
 			this.buttonSnooze = new System.Windows.Forms.Button();
 			this.timer = new System.Windows.Forms.Timer();
-			this.mainMenu1 = new System.Windows.Forms.MainMenu();
+			this.mainMenu = new System.Windows.Forms.MainMenu();
 			this.panelBottom.SuspendLayout();
 			this.SuspendLayout();
 			// 
@@ -192,7 +192,7 @@ namespace CyvaNo
 			this.Controls.Add(this.labelText);
 			this.Controls.Add(this.panelBottom);
 			this.Controls.Add(this.labelAlarm);
-			this.Menu = this.mainMenu1;
+			this.Menu = this.mainMenu;
 			this.Name = "FormAlarm";
 			this.Text = "CyvaNo";
 			this.Closing += new System.ComponentModel.CancelEventHandler(this.FormAlarm_Closing);

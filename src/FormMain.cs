@@ -41,16 +41,16 @@ namespace CyvaNo
 		public static extern void fmod_Close();
 
 		private System.Windows.Forms.MainMenu mainMenu;
-		private System.Windows.Forms.MenuItem menuItem1;
+		private System.Windows.Forms.MenuItem menuItemQuit;
 		private System.Windows.Forms.Label labelAbout;
 		private System.Windows.Forms.Label labelAbout2;
 		private System.Windows.Forms.CheckBox checkBoxEnabled;
 		private Microsoft.WindowsCE.Forms.Notification notification;
 		private System.Windows.Forms.Timer timer;
-		private System.Windows.Forms.MenuItem menuItem2;
+		private System.Windows.Forms.MenuItem menuItemMenu;
 		private System.Windows.Forms.ListBox listBoxAlarms;
-		private System.Windows.Forms.MenuItem menuItem3;
-		private System.Windows.Forms.MenuItem menuItem4;
+		private System.Windows.Forms.MenuItem menuItemTestSound;
+		private System.Windows.Forms.MenuItem menuItemReloadConfig;
 
 		private System.ComponentModel.IContainer components = null;
 
@@ -80,10 +80,10 @@ namespace CyvaNo
 		private void InitializeComponent()
 		{
 			this.mainMenu = new System.Windows.Forms.MainMenu();
-			this.menuItem1 = new System.Windows.Forms.MenuItem();
-			this.menuItem2 = new System.Windows.Forms.MenuItem();
-			this.menuItem3 = new System.Windows.Forms.MenuItem();
-			this.menuItem4 = new System.Windows.Forms.MenuItem();
+			this.menuItemQuit = new System.Windows.Forms.MenuItem();
+			this.menuItemMenu = new System.Windows.Forms.MenuItem();
+			this.menuItemTestSound = new System.Windows.Forms.MenuItem();
+			this.menuItemReloadConfig = new System.Windows.Forms.MenuItem();
 			this.labelAbout = new System.Windows.Forms.Label();
 			this.labelAbout2 = new System.Windows.Forms.Label();
 			this.checkBoxEnabled = new System.Windows.Forms.CheckBox();
@@ -94,29 +94,29 @@ namespace CyvaNo
 			// 
 			// mainMenu
 			// 
-			this.mainMenu.MenuItems.Add(this.menuItem1);
-			this.mainMenu.MenuItems.Add(this.menuItem2);
+			this.mainMenu.MenuItems.Add(this.menuItemQuit);
+			this.mainMenu.MenuItems.Add(this.menuItemMenu);
 			// 
-			// menuItem1
+			// menuItemQuit
 			// 
-			this.menuItem1.Text = "Quit";
-			this.menuItem1.Click += new System.EventHandler(this.menuItem1_Click);
+			this.menuItemQuit.Text = "Quit";
+			this.menuItemQuit.Click += new System.EventHandler(this.menuItemQuit_Click);
 			// 
-			// menuItem2
+			// menuItemMenu
 			// 
-			this.menuItem2.MenuItems.Add(this.menuItem3);
-			this.menuItem2.MenuItems.Add(this.menuItem4);
-			this.menuItem2.Text = "Menu";
+			this.menuItemMenu.MenuItems.Add(this.menuItemTestSound);
+			this.menuItemMenu.MenuItems.Add(this.menuItemReloadConfig);
+			this.menuItemMenu.Text = "Menu";
 			// 
-			// menuItem3
+			// menuItemTestSound
 			// 
-			this.menuItem3.Text = "Test sound";
-			this.menuItem3.Click += new System.EventHandler(this.menuItem3_Click);
+			this.menuItemTestSound.Text = "Test sound";
+			this.menuItemTestSound.Click += new System.EventHandler(this.menuItemTestSound_Click);
 			// 
-			// menuItem4
+			// menuItemReloadConfig
 			// 
-			this.menuItem4.Text = "Reload config";
-			this.menuItem4.Click += new System.EventHandler(this.menuItem4_Click);
+			this.menuItemReloadConfig.Text = "Reload config";
+			this.menuItemReloadConfig.Click += new System.EventHandler(this.menuItemReloadConfig_Click);
 			// 
 			// labelAbout
 			// 
@@ -260,7 +260,7 @@ namespace CyvaNo
 			wndalarm.Timer.Enabled = false;
 		}
 
-		private void menuItem1_Click(object sender, System.EventArgs e)
+		private void menuItemQuit_Click(object sender, System.EventArgs e)
 		{
 			if (MessageBox.Show("Shutdown " + Text + "?", Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
 			{
@@ -291,7 +291,7 @@ namespace CyvaNo
 				checkBoxEnabled.Checked = true;
 			}
 			// reload config
-			menuItem4_Click(menuItem4, new EventArgs());
+			menuItemReloadConfig_Click(menuItemReloadConfig, new EventArgs());
 		}
 
 		/// <summary>
@@ -378,7 +378,7 @@ namespace CyvaNo
 			}
 		}
 
-		private void menuItem3_Click(object sender, System.EventArgs e)
+		private void menuItemTestSound_Click(object sender, System.EventArgs e)
 		{
 			if (File.Exists(defaultmp3))
 			{
@@ -404,7 +404,7 @@ namespace CyvaNo
 			}
 		}
 
-		private void menuItem4_Click(object sender, System.EventArgs e)
+		private void menuItemReloadConfig_Click(object sender, System.EventArgs e)
 		{
 			// first clean list box
 			listBoxAlarms.Items.Clear();

@@ -129,7 +129,7 @@ namespace CyvaNo.Tests
 					"<alarm enabled=\"True\" title=\"No time\" week=\"1111111\"/>",
 					"<!-- malformed -->", "<alarm enabled=\"True\" datetime=\"7.30 am\"/>",
 					"<alarm enabled=\"True\" datetime=\"08:00\" replay=\"ten\"/>");
-				Call(main, "menuItem4_Click");
+				Call(main, "menuItemReloadConfig_Click");
 				Assert.Equal(2, main.alarms.Count);
 				Assert.Equal(new object[] { "True 07:30 0111110", "False 18:05 1000001" }, ((ListBox)main.Controls["listBoxAlarms"]).Items.Cast<object>());
 				Assert.Equal("alarm2", ((Alarm)main.alarms[1]).title);
@@ -147,7 +147,7 @@ namespace CyvaNo.Tests
 				Assert.Contains("does not exist", Answer(DialogResult.OK, () => main = Start()));
 				Assert.Empty(main.alarms);
 				File.WriteAllText(config, "<alarms><alarm");
-				Assert.Contains("Error opening", Answer(DialogResult.OK, () => Call(main, "menuItem4_Click")));
+				Assert.Contains("Error opening", Answer(DialogResult.OK, () => Call(main, "menuItemReloadConfig_Click")));
 				Assert.Empty(main.alarms);
 				Assert.False(((CheckBox)main.Controls["checkBoxEnabled"]).Enabled);
 			});
@@ -251,9 +251,9 @@ namespace CyvaNo.Tests
 			{
 				Config();
 				FormMain main = Start();
-				Assert.Contains("played", Answer(DialogResult.OK, () => Call(main, "menuItem3_Click")));
+				Assert.Contains("played", Answer(DialogResult.OK, () => Call(main, "menuItemTestSound_Click")));
 				main.defaultmp3 += ".missing";
-				Assert.Contains("could not be found", Answer(DialogResult.OK, () => Call(main, "menuItem3_Click")));
+				Assert.Contains("could not be found", Answer(DialogResult.OK, () => Call(main, "menuItemTestSound_Click")));
 			});
 		}
 
@@ -265,10 +265,10 @@ namespace CyvaNo.Tests
 				Config(AlarmNow("enabled=\"True\""));
 				FormMain main = Start();
 				Alarm alarm = Fire(main);
-				Assert.Contains("Shutdown", Answer(DialogResult.No, () => Call(main, "menuItem1_Click")));
+				Assert.Contains("Shutdown", Answer(DialogResult.No, () => Call(main, "menuItemQuit_Click")));
 				Assert.True(main.Visible);
 				Assert.True(Position(alarm) > 0);
-				Answer(DialogResult.Yes, () => Call(main, "menuItem1_Click"));
+				Answer(DialogResult.Yes, () => Call(main, "menuItemQuit_Click"));
 				Assert.Equal(0u, Position(alarm));
 				Assert.DoesNotContain(main, Application.OpenForms.Cast<Form>());
 				Assert.False(main.wndalarm.Visible);
